@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using Microsoft.Office.Interop.Outlook;
 using Microsoft.Win32;
 using Xunit;
@@ -38,6 +40,8 @@ namespace BCCtoGroup.Tests
         [Fact]
         public void MailSentAsGroupIsTaggedOnceAndCopiedToTheGroup()
         {
+            StringWriter errors = new StringWriter();
+            Console.SetError(errors);
             MailItem mail = Send(Group("Sales Team", 17), "  Weekly update ");
             Assert.Equal("(BCCtoGroup DEMO) Weekly update", mail.Subject);
             Recipient bcc = Assert.Single(mail.Recipients);
@@ -45,6 +49,8 @@ namespace BCCtoGroup.Tests
             Assert.Equal((int)OlMailRecipientType.olBCC, bcc.Type);
             Assert.True(bcc.Resolved);
             Assert.Equal("Re: (BCCtoGroup DEMO) x", Send(Group("Sales Team", 17), "Re: (BCCtoGroup DEMO) x").Subject);
+            Assert.Equal("Sales Team", Assert.Single(Send(Group("Sales Team", 17), null).Recipients).Name);
+            Assert.Equal("", errors.ToString());
         }
 
         [Fact]

@@ -75,8 +75,6 @@ namespace BCCtoGroup
                 }
             }
             catch { }
-
-            NAR(e.Item);
         }
 
         private void HandleOutgoingItem(object Item)
@@ -126,9 +124,9 @@ namespace BCCtoGroup
 
                             if (displayType == 17)
                             {
-                                if (!mailItem.Subject.Contains(DemoTag))
+                                if (!(mailItem.Subject ?? "").Contains(DemoTag))
                                 {
-                                    mailItem.Subject = "(BCCtoGroup DEMO) " + mailItem.Subject.Trim();
+                                    mailItem.Subject = "(BCCtoGroup DEMO) " + (mailItem.Subject ?? "").Trim();
                                 }
 
                                 try
@@ -157,7 +155,6 @@ namespace BCCtoGroup
             NAR(sender);
             NAR(recips);
             NAR(newRecip);
-            NAR(mailItem);
         }
 
         private void NAR(object o)
