@@ -126,7 +126,7 @@ namespace BCCtoGroup
                             {
                                 if (!(mailItem.Subject ?? "").Contains(DemoTag))
                                 {
-                                    mailItem.Subject = "(BCCtoGroup DEMO) " + (mailItem.Subject ?? "").Trim();
+                                    mailItem.Subject = DemoTag + " " + (mailItem.Subject ?? "").Trim();
                                 }
 
                                 try
